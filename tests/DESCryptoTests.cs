@@ -1,4 +1,3 @@
-using System.Security.Cryptography;
 using System.Text;
 using Xunit;
 using Zero.Plugins.Utils;
@@ -8,15 +7,16 @@ namespace Zero.Plugins.Tests
     public class DESCryptoTests
     {
         [Fact]
-        public void DecryptGivesTheEncryptedBytesBack()
+        public void DecryptWithTheNativeKeyGivesTheBytesBack()
         {
-            byte[] key = DES.Create().Key;
+            byte[] key = DESCrypto.GetResNumber();
             byte[] plain = Encoding.UTF8.GetBytes("asset bundle bytes");
 
             byte[] encrypted = DESCrypto.Encrypt(plain, key);
 
             Assert.NotEqual(plain, encrypted);
             Assert.Equal(plain, DESCrypto.Decrypt(encrypted, key));
+            Assert.NotEqual(key, DESCrypto.GetIndexNumber());
         }
     }
 }
