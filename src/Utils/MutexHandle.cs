@@ -12,12 +12,13 @@ namespace Zero.Plugins.Utils
 		public const string LocalMuteKeyPrefix = "Local\\";
 		
 		/// <summary>
-		/// Base64 keeps backslashes out of the name after the namespace prefix. The "FILE\" prefix
+		/// Base64, with its '/' turned to '_' (not in its alphabet), keeps backslashes and slashes out of
+		/// the name after the namespace prefix, and different keys apart. The "FILE\" prefix
 		/// keeps a file lock apart from a plain key with the same text.
 		/// </summary>
 		public static string EncodeMutexKey( string mutexKey, bool isFile, bool isGlobal = true )
 		{
-			string base64 = Convert.ToBase64String( Encoding.Default.GetBytes( isFile ? string.Format( "FILE\\{0}", mutexKey ) : mutexKey ) );
+			string base64 = Convert.ToBase64String( Encoding.Default.GetBytes( isFile ? string.Format( "FILE\\{0}", mutexKey ) : mutexKey ) ).Replace( '/', '_' );
 			string mask = isGlobal ? GlobalMuteKeyPrefix : LocalMuteKeyPrefix;
 			string key = string.Format( "{0}{1}", mask, base64 );
 
