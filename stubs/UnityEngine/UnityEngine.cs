@@ -5,6 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net.Http;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
@@ -162,11 +163,7 @@ namespace UnityEngine
                     : client.PostAsync(url, new FormUrlEncodedContent(form.fields)).GetAwaiter().GetResult())
                 {
                     responseHeaders = new Dictionary<string, string>();
-                    foreach (var header in response.Headers)
-                    {
-                        responseHeaders[header.Key] = string.Join(", ", header.Value);
-                    }
-                    foreach (var header in response.Content.Headers)
+                    foreach (var header in response.Headers.Concat(response.Content.Headers))
                     {
                         responseHeaders[header.Key] = string.Join(", ", header.Value);
                     }
