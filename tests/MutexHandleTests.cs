@@ -36,5 +36,40 @@ namespace Zero.Plugins.Tests
             Assert.True(waiter.Result);
             holder.Join();
         }
+
+        [Fact]
+        public void AnAbandonedMutexIsReleasedForTheNextWaiter()
+        {
+            foreach (bool viaWaitOne in new[] { false, true })
+            {
+                string key = "abandoned " + viaWaitOne;
+                Thread owner = new Thread(() => MutexHandle.MuteWaitOne(key));
+                owner.Start();
+                owner.Join();
+
+                // The heir takes the abandoned mutex and stays alive while the next one waits.
+                bool heirLocked = true;
+                using ManualResetEventSlim tried = new ManualResetEventSlim();
+                using ManualResetEventSlim done = new ManualResetEventSlim();
+                Thread heir = new Thread(() =>
+                {
+                    heirLocked = viaWaitOne
+                        ? MutexHandle.MuteWaitOne(key) != null
+                        : MutexHandle.MutexLock(MutexHandle.EncodeMutexKey(key, false), null);
+                    tried.Set();
+                    done.Wait();
+                });
+                heir.Start();
+                tried.Wait();
+
+                Task<bool> next = Task.Run(() => MutexHandle.MutexLock(MutexHandle.EncodeMutexKey(key, false), null));
+                bool nextRan = next.Wait(2000);
+                done.Set();
+                heir.Join();
+                Assert.False(heirLocked);
+                Assert.True(nextRan);
+                Assert.True(next.Result);
+            }
+        }
     }
 }

@@ -159,7 +159,8 @@ namespace Zero.Plugins.Utils
                             else 
                             {
 								BaseLogger.Warning("***** cancel");
-                                kvp.Value.Invoke(); 
+                                if (kvp.Value != null)
+                                    kvp.Value.Invoke(); 
                             }
                         }
                         catch (Exception e)

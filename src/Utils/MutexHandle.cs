@@ -50,6 +50,8 @@ namespace Zero.Plugins.Utils
 				catch( System.Threading.AbandonedMutexException ex )
 				{
 					BaseLogger.Error( ex.Message );
+					// WaitOne gave this thread the mutex that its last owner left unreleased.
+					isLock = true;
 					return false;
 				}
 				finally
@@ -82,6 +84,8 @@ namespace Zero.Plugins.Utils
 				catch( System.Threading.AbandonedMutexException ex )
 				{
 					BaseLogger.Error( ex.Message );
+					// WaitOne gave this thread the mutex that its last owner left unreleased.
+					isLock = true;
 
 					if( isLock )
 						ret.ReleaseMutex();
