@@ -204,9 +204,8 @@ namespace Zero.Plugins.UpdateSys
         private void UpdateLocalVersionFile()
         {
             string content = GenVersionsContentByDict(_localDriverVerDict);
-            string str = content;
             FileUtils.CreateBinFile(FileUtils.resRoot + "/" + DriverTPHelper.GetTPPath(DriverCommPaths.LocalDriverVerFilePath),
-                _versionFileEncoding.GetBytes(str));
+                _versionFileEncoding.GetBytes(content));
         }
 
     }
