@@ -55,7 +55,7 @@ namespace Zero.Plugins.Utils
         /// One shared delegate serves every async lookup. Per-request address and callback travel
         /// in AsyncState.
         /// </summary>
-        static AsyncCallback sCcb = new AsyncCallback(GHARequestCallback);
+        static AsyncCallback sGHARequestCallback = new AsyncCallback(GHARequestCallback);
         /// <summary>
         /// Runs on whatever thread completes the lookup, not necessarily Unity's main thread, so
         /// callbacks must not assume main-thread access.
@@ -115,7 +115,7 @@ namespace Zero.Plugins.Utils
 
                 try
                 {
-                    Dns.BeginGetHostAddresses(address, sCcb, data);
+                    Dns.BeginGetHostAddresses(address, sGHARequestCallback, data);
                 }
                 catch( Exception ex )
 				{
