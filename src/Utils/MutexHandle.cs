@@ -85,10 +85,7 @@ namespace Zero.Plugins.Utils
 				{
 					BaseLogger.Error( ex.Message );
 					// WaitOne gave this thread the mutex that its last owner left unreleased.
-					isLock = true;
-
-					if( isLock )
-						ret.ReleaseMutex();
+					ret.ReleaseMutex();
 
 					ret.Close();
 					return null;
